@@ -1,4 +1,3 @@
-using Oboe;
 using UnityEngine;
 using Xunit;
 
