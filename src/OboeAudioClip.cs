@@ -55,7 +55,8 @@ namespace Oboe
             Wrapper.OboeAudioClip_Alloc(Instance, AudioClip.samples, AudioClip.channels);
 
             var buffer = Wrapper.OboeAudioClip_GetBuffer(Instance);
-            const int      chunk  = 4096;
+            // Whole frames per chunk, so the frame offsets are exact.
+            var            chunk  = 4096 / AudioClip.channels * AudioClip.channels;
             // Count is interleaved floats, frames times channels, e.g. 10000 frames stereo gives
             // 20000 floats: 4 full chunks of 4096 plus 3616 remaining.
             var            count  = AudioClip.samples * AudioClip.channels;

@@ -33,10 +33,11 @@ namespace Oboe
             var resultCode   = Wrapper.OboeAudioSource_Create(Instance, sampleRate, performanceMode, sharingMode, audioApi, message, 16 * 24);
             Message = Marshal.PtrToStringAuto(message);
             Marshal.FreeCoTaskMem(message);
-            // The native handle already exists here even on failure, yet Functional stays false,
-            // so Dispose never destroys it.
+            // The native handle already exists here even on failure; Functional stays false, so
+            // Dispose skips it and it is destroyed here.
             if (resultCode != 0)
             {
+                Wrapper.OboeAudioSource_Dtor(Instance);
                 MalfunctionCode = MalfunctionCode.ErrorOnCreatingOboeAudioSource;
                 return;
             }

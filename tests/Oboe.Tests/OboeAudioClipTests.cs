@@ -24,6 +24,10 @@ namespace Oboe.Tests
 
             clip.Unload();
             Assert.Equal(0, clip.Samples + clip.Channels);
+
+            // 3 channels do not divide 4096.
+            using var three = new OboeAudioClip(Clip(5000, 3, 48000, i => i));
+            Assert.Equal(Enumerable.Range(0, 15000).Select(i => (float)i), Buffer(three));
         }
 
         private static float[] Buffer(OboeAudioClip clip)
