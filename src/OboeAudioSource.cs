@@ -67,8 +67,8 @@ namespace Oboe
         {
             if (!Functional) return;
 
-            var game = new OboeAudioClipPlayer(clip, true, false, true);
-            AddAudioPlayer(game);
+            var player = new OboeAudioClipPlayer(clip, true, false, true);
+            AddAudioPlayer(player);
         }
 
         public void Dispose()
